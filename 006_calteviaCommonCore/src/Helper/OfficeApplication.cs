@@ -1,0 +1,13 @@
+/*
+ * Identifies the four Office host applications; numbered from zero, Word first.
+ */
+namespace caltevia.Common.Core.Helper
+{
+	public enum OfficeApplication : int
+	{
+		Word,
+		Excel,
+		PowerPoint,
+		Outlook
+	}
+}
