@@ -261,6 +261,18 @@ namespace caltevia.Common.MAPI
 	PropertyDescription< T > : PropertyDescription
 	{
 		/// <summary>
+		/// A name-based provider takes the MAPI type mapped to T, so its address names the type.
+		/// </summary>
+		protected
+		PropertyDescription( NamespaceProviderBase namespaceProvider )
+			: base( namespaceProvider )
+		{
+			var stringNamespaceProvider = namespaceProvider as StringNamespaceProvider;
+			if( stringNamespaceProvider != null && MAPIPropertyTypeMapping.TryGetValue( typeof( T ), out var mapiPropertyType ) )
+				stringNamespaceProvider.SetPropertyType( mapiPropertyType );
+		}
+
+		/// <summary>
 		/// This is a direct unbox, so a null or a differently typed value throws instead of
 		/// converting.
 		/// </summary>

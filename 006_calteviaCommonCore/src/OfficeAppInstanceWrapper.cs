@@ -19,6 +19,18 @@ namespace caltevia.Common.Core
   public class OfficeAppInstanceWrapper<T> : IDisposable where T : class
   {
     /// <summary>
+    /// Wraps an Office application object.
+    /// </summary>
+    /// <param name="instance">The application object.</param>
+    /// <param name="shouldCallQuit">False for an application the caller did not start, so that
+    /// it is never quit on dispose, whatever TryQuitOnDispose says.</param>
+    public OfficeAppInstanceWrapper(T instance, bool shouldCallQuit = true)
+    {
+      Instance = instance;
+      this.shouldCallQuit = shouldCallQuit;
+    }
+
+    /// <summary>
     /// Gets an instance of the Office application object.
     /// </summary>
     public T Instance

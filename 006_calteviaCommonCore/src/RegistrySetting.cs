@@ -40,9 +40,10 @@ namespace caltevia.Common.Core
     public void Delete()
     {
       try {
-        using (var nativeKey = registryKey.GetNativeKey()) {
-          // DeleteValue throws when the value is missing, and a missing key yields a null key;
-          // both land in the empty catch, as do access errors.
+        // The key is opened writable, as DeleteValue needs; a missing key is created empty.
+        using (var nativeKey = registryKey.GetOrCreateNativeKey()) {
+          // DeleteValue throws when the value is missing; that lands in the empty catch, as do
+          // access errors.
           nativeKey.DeleteValue(valueName);
         }
       } catch {
@@ -72,11 +73,22 @@ namespace caltevia.Common.Core
     {
     }
 
+    protected RegistrySetting(RegistryKey key, string name)
+    {
+      registryKey = key;
+      valueName = name;
+    }
+
     /// <summary>
     /// Implements a registry setting of type DWORD (32-bit signed integer).
     /// </summary>
     public class Int32 : RegistrySetting<int>
     {
+      public Int32(RegistryKey key, string name)
+        : base(key, name)
+      {
+      }
+
       protected override int GetValue(Microsoft.Win32.RegistryKey key)
       {
         // Passing DefaultValue as the fallback makes a missing value return the default through
@@ -95,6 +107,11 @@ namespace caltevia.Common.Core
     /// </summary>
     public class Int64 : RegistrySetting<long>
     {
+      public Int64(RegistryKey key, string name)
+        : base(key, name)
+      {
+      }
+
       protected override long GetValue(Microsoft.Win32.RegistryKey key)
       {
         return Convert.ToInt64(key.GetValue(Name, DefaultValue));
@@ -113,6 +130,11 @@ namespace caltevia.Common.Core
     /// </summary>
     public class Bool : RegistrySetting<bool>
     {
+      public Bool(RegistryKey key, string name)
+        : base(key, name)
+      {
+      }
+
       protected override bool GetValue(Microsoft.Win32.RegistryKey key)
       {
         // 0 represents false, otherwise true.
@@ -130,6 +152,11 @@ namespace caltevia.Common.Core
     /// </summary>
     public class String : RegistrySetting<string>
     {
+      public String(RegistryKey key, string name)
+        : base(key, name)
+      {
+      }
+
       protected override string GetValue(Microsoft.Win32.RegistryKey key)
       {
         // With a null DefaultValue a missing value reads as an empty string, because
@@ -149,6 +176,11 @@ namespace caltevia.Common.Core
     /// </summary>
     public class Double : RegistrySetting<double>
     {
+      public Double(RegistryKey key, string name)
+        : base(key, name)
+      {
+      }
+
       protected override double GetValue(Microsoft.Win32.RegistryKey key)
       {
         return Convert.ToDouble(key.GetValue(Name, DefaultValue), CultureInfo.InvariantCulture);
@@ -176,6 +208,11 @@ namespace caltevia.Common.Core
   /// </typeparam>
   public abstract class RegistrySetting<T> : RegistrySetting
   {
+    protected RegistrySetting(RegistryKey key, string name)
+      : base(key, name)
+    {
+    }
+
     /// <summary>
     /// GetValue receives the read-only key from GetNativeKey, which is null when the key is
     /// missing; SetValue receives a writable key that already exists.

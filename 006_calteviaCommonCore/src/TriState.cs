@@ -195,6 +195,17 @@ namespace caltevia.Common.Core
         }
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="TriState&lt;T&gt;"/> struct holding a value.
+        /// </summary>
+        /// <param name="value">The value; null gives the Null state.</param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private TriState(T value)
+            : this()
+        {
+            this.Value = value;
+        }
+
+        /// <summary>
         /// Implicit from T.
         /// </summary>
         /// <param name="value">The value.</param>

@@ -38,6 +38,12 @@ namespace caltevia.Common.Core.Helper {
         public partial class RegistryKeyNotFoundException : Exception {
             private string mRegistryPath;
 
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public RegistryKeyNotFoundException(string registryPath)
+                : base(string.Format("Registry key not found: {0}", registryPath)) {
+                RegistryPath = registryPath;
+            }
+
             public string RegistryPath {
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 get {
