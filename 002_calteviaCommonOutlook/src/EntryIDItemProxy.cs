@@ -201,6 +201,11 @@ namespace caltevia.Common.Outlook
     {}
 
     [MethodImpl(MethodImplOptions.NoInlining)]
+    public FolderProxy( MAPIFolder folder )
+      : this( folder.EntryID, folder.StoreID )
+    {}
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
     public static FolderProxy Create( MAPIFolder folder )
     {
       return new FolderProxy( folder );

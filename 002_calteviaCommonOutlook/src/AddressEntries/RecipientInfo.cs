@@ -1,8 +1,8 @@
 /*
  * Captures an address entry's details as plain values, so callers can use them without holding the
- * COM object. The only way to build one is FromOutlookAddressEntry. It reads the name, address and
- * type fields from the entry, optionally resolves an SMTP address, and fills the remaining
- * properties with fixed values.
+ * COM object. It is built from a recipient, whose own fields and MAPI properties fill it, or with
+ * FromOutlookAddressEntry, which reads the name, address and type fields from the entry, optionally
+ * resolves an SMTP address, and fills the remaining properties with fixed values.
  */
 using System;
 using System.Net.Mail;
@@ -86,11 +86,42 @@ namespace caltevia.Common.Outlook.AddressEntries
         public AddressEntryObjectType AddressEntryObjectType { get; private set; }
         
         /// <summary>
-        /// Private so instances come only from the factory below, which is the only code that sets
-        /// the properties.
+        /// Private so instances come only from the recipient constructor and the factory below.
         /// </summary>
         private RecipientInfo()
         {
+        }
+
+        /// <summary>
+        /// Reads the recipient's own fields and MAPI properties, and the type fields of its address
+        /// entry; the SMTP address is resolved only when getSmtpAddress is true.
+        /// </summary>
+        internal RecipientInfo(Recipient recipient, Boolean getSmtpAddress)
+        {
+            using (COMHelper helper = new COMHelper())
+            {
+                AddressEntry entry = recipient.AddressEntry;
+                helper.Add(entry);
+
+                if (getSmtpAddress)
+                {
+                    SmtpAddress = recipient.GetSmtpAddress();
+                }
+
+                Name = recipient.Name;
+                OriginalAddress = recipient.Address;
+                IsResolved = recipient.Resolved;
+                RecipientFlags flags = recipient.GetRecipientFlags();
+                IsSendable = (flags & RecipientFlags.Sendable) == RecipientFlags.Sendable;
+                IsOrganizer = (flags & RecipientFlags.Organizer) == RecipientFlags.Organizer;
+                IsDeletedOnCurrentException = (flags & RecipientFlags.ExceptionalDeleted) == RecipientFlags.ExceptionalDeleted;
+                RecipientType = recipient.GetRecipientType();
+                HasAlreadyBeenSubmitted = recipient.GetHasBeenSubmitted();
+                OriginalAddressEntryType = entry.GetAddressEntryType();
+                OriginalAddressEntryTypeRaw = entry.Type;
+                OriginalAddressEntryUserType = entry.AddressEntryUserType;
+                AddressEntryObjectType = entry.GetAddressEntryObjectType();
+            }
         }
 
         /// <summary>

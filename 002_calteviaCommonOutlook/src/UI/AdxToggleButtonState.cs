@@ -87,6 +87,7 @@ namespace caltevia.Common.Outlook.UI
             toggleButton.OnClick += actionButton_OnClick;
 
             _addInModule.OnInspectorActivate += _addInModule_OnInspectorActivate;
+            _addInModule.OnInspectorClose += _addInModule_OnInspectorClose;
         }
 
         void _addInModule_OnInspectorActivate(object sender, object args, string ExceptionMessageTag)
