@@ -161,10 +161,14 @@ namespace InstallSilent
                     {
                         sKey = "OpenSubKey (" + sVersion + ")";
                         // A subkey named exactly after the product code marks that release as
-                        // installed; the subkey handle is only tested for null.
-                        if (rkUninstall.OpenSubKey(sVersion) != null)
+                        // installed; the subkey handle is only tested for null, and closed again,
+                        // since the later steps remove that key.
+                        using (RegistryKey rkVersion = rkUninstall.OpenSubKey(sVersion))
                         {
-                            sFoundVersions = sFoundVersions + MapGuidToLetter(sVersion);
+                            if (rkVersion != null)
+                            {
+                                sFoundVersions = sFoundVersions + MapGuidToLetter(sVersion);
+                            }
                         }
                     }
                 }

@@ -2,7 +2,7 @@
  * Stand-in for the Windows shlwapi.dll, built by gcc into libshlwapi.so, which Mono loads for
  * DllImport("shlwapi.dll") from beside the assembly or through LD_LIBRARY_PATH.
  * StrCmpLogicalW: natural compare of two UTF-16 strings; runs of digits compare by their numeric
- * value, everything else character by character without regard to case.
+ * value, everything else character by character without regard to case. IsOS: see below.
  */
 #include <stdint.h>
 #include <wctype.h>
@@ -39,4 +39,17 @@ int StrCmpLogicalW(const WCHAR *a, const WCHAR *b)
         b++;
     }
     return sign((long)*a - (long)*b);
+}
+
+/*
+ * IsOS, which Windows exports by ordinal 437 only; the installer imports it as "#437", so that is
+ * the symbol's name here. This system is no Windows server or other special edition: every
+ * question about the OS kind is answered FALSE.
+ */
+int IsOS_impl(int os) __asm__("\"#437\"");
+
+int IsOS_impl(int os)
+{
+    (void)os;
+    return 0;
 }
