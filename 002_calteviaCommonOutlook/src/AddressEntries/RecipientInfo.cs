@@ -105,7 +105,7 @@ namespace caltevia.Common.Outlook.AddressEntries
 
                 if (getSmtpAddress)
                 {
-                    SmtpAddress = recipient.GetSmtpAddress();
+                    SmtpAddress = entry.GetSmtpAddress();
                 }
 
                 Name = recipient.Name;
