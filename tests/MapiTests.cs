@@ -107,6 +107,8 @@ namespace Tests
             money.SetValue(accessor, 12.5m);
             Assert.Equal(125000m, accessor.GetValue(money));
             Assert.Equal(12.5m, money.GetValue(accessor));
+            Assert.True(money.TryGetValue(accessor, out var read));
+            Assert.Equal(12.5m, read);
         }
 
         [Fact]
@@ -118,6 +120,12 @@ namespace Tests
             accessor.SetValue(small, 7);
             Assert.Equal(1.5f, ratio.GetValue(accessor));
             Assert.Equal((short)7, small.GetValue(accessor));
+            Assert.True(ratio.TryGetValue(accessor, out var ratioRead));
+            Assert.Equal(1.5f, ratioRead);
+            Assert.True(small.TryGetValue(accessor, out var smallRead));
+            Assert.Equal((short)7, smallRead);
+            accessor.SetValue(small, "seven");
+            Assert.False(small.TryGetValue(accessor, out _));
         }
 
         [Fact]

@@ -103,6 +103,16 @@ namespace caltevia.Common.MAPI
 					=> 
 					base.SetValue( mapiPropertyAccessor, System.Decimal.ToOACurrency( value ) )
 					;
+
+			/// <summary>
+			/// The base reads the scaled integer, which is converted back as in GetValue.
+			/// </summary>
+			public override bool TryGetValue( IMAPIPropertyAccessor mapiPropertyAccessor, out decimal value )
+			{
+				if( !base.TryGetValue( mapiPropertyAccessor, out value ) ) return false;
+				value = System.Decimal.FromOACurrency( (long)value );
+				return true;
+			}
 		}
 
 		public
@@ -128,6 +138,23 @@ namespace caltevia.Common.MAPI
 					=>
 					(float)(double)mapiPropertyAccessor.GetValue( this )
 					; 
+
+			/// <summary>
+			/// The base test "is float" would fail for the boxed double, so the value is read
+			/// through GetValue; any failure gives 0 and false.
+			/// </summary>
+			public override bool TryGetValue( IMAPIPropertyAccessor mapiPropertyAccessor, out float value )
+			{
+				try
+				{
+					value = GetValue( mapiPropertyAccessor );
+					return true;
+				}
+				catch
+				{ }
+				value = 0;
+				return false;
+			}
 		}
 
 		public
@@ -204,6 +231,23 @@ namespace caltevia.Common.MAPI
 					=>
 					(short)(int)mapiPropertyAccessor.GetValue( this )
 					;
+
+			/// <summary>
+			/// The base test "is short" would fail for the boxed int, so the value is read through
+			/// GetValue; any failure gives 0 and false.
+			/// </summary>
+			public override bool TryGetValue( IMAPIPropertyAccessor mapiPropertyAccessor, out short value )
+			{
+				try
+				{
+					value = GetValue( mapiPropertyAccessor );
+					return true;
+				}
+				catch
+				{ }
+				value = 0;
+				return false;
+			}
 		}
 
 		public
