@@ -57,6 +57,7 @@ namespace Tests
             Assert.Equal(AddressEntryType.Smtp, smtp.GetAddressEntryType());
             Assert.Equal("carol@example.com", AddressEntryResolver.ResolveToSmtpAddress(smtp).Address);
             Assert.Null(box.Session.CreateRecipient("nobody").GetSmtpAddress());
+            Assert.Null(AddressEntryResolver.ResolveToSmtpAddress(null));
         }
 
         [Fact]
@@ -70,6 +71,7 @@ namespace Tests
             Assert.Throws<COMException>(() => AddressEntryResolver.ResolveSenderToSmtpAddress(mail));
             mail.PropertyAccessor.SetProperty(Mailbox.Proptag + "0x0C190102", Mailbox.Hex("A11CE0"));
             Assert.Equal("alice@example.com", AddressEntryResolver.ResolveSenderToSmtpAddress(mail).Address);
+            Assert.Null(AddressEntryResolver.ResolveSenderToSmtpAddress(null));
         }
 
         [Fact]
@@ -101,6 +103,9 @@ namespace Tests
                 return box.Alice.GetAddressEntryObjectType();
             }).ToArray();
             Assert.Equal(new[] { AddressEntryObjectType.DynamicDistributionList, AddressEntryObjectType.Default, AddressEntryObjectType.Unknown, AddressEntryObjectType.Equipment, AddressEntryObjectType.RoomResource, AddressEntryObjectType.SecurityDistributionList }, types);
+            box.Alice.PropertyAccessor.SetProperty(Mailbox.Proptag + "0x39000003", 0);
+            box.Alice.PropertyAccessor.SetProperty(Mailbox.Proptag + "0x39050003", 0x40000007);
+            Assert.Equal(AddressEntryObjectType.RoomResource, box.Alice.GetAddressEntryObjectType());
             Assert.Equal(AddressEntryType.X500, box.Session.AddAddressEntry("X5", "x", "c=de", "x500", 0).GetAddressEntryType());
             Assert.Equal(AddressEntryType.Other, box.Session.AddAddressEntry("FX", "f", "123", "FAX", 0).GetAddressEntryType());
         }
@@ -126,7 +131,7 @@ namespace Tests
             Assert.Equal(RecipientType.Cc, With(recipient, 0, 2).GetRecipientType());
             Assert.Equal(RecipientType.P1, With(recipient, 0, 0x10000000).GetRecipientType());
             Assert.False(recipient.GetHasBeenSubmitted());
-            recipient.PropertyAccessor.SetProperty(Mailbox.Proptag + "0x0E0F000B", unchecked((int)0x80000000));
+            recipient.PropertyAccessor.SetProperty(Mailbox.Proptag + "0x0E0F000B", true);
             Assert.True(recipient.GetHasBeenSubmitted());
             var bare = box.Session.CreateRecipient("eve@example.com");
             Assert.Equal(RecipientFlags.None, bare.GetRecipientFlags());
@@ -138,8 +143,8 @@ namespace Tests
         public void RecipientsInfoLeavesOutOrganizerAndDeleted()
         {
             var meeting = box.Session.AddAppointmentItem(box.Inbox, "APPT");
-            With(meeting.Recipients.Add("Alice"), 0x3, 1);
             With(meeting.Recipients.Add("bob@example.com"), 0x21, 1);
+            With(meeting.Recipients.Add("Alice"), 0x3, 1);
             With(meeting.Recipients.Add("carol@example.com"), 0x1, 2);
             var info = (AppointmentItemRecipientsInfo)meeting.GetRecipientsInfo(true);
             Assert.Equal(3, info.Recipients.Count);

@@ -1,7 +1,8 @@
 /*
  * Extension methods on Outlook address entries: SMTP resolution is forwarded to
  * AddressEntryResolver, the Type string is mapped onto AddressEntryType, and an integer MAPI
- * property is mapped onto AddressEntryObjectType by inspecting its two lowest bytes.
+ * property (the extended display type, else the plain one) is mapped onto AddressEntryObjectType by
+ * inspecting its two lowest bytes.
  */
 using System;
 using System.Net.Mail;
@@ -59,9 +60,12 @@ namespace caltevia.Common.Outlook.Extensions
                     var propertyAccessor = addressEntry.PropertyAccessor;
                     comHelper.Add(propertyAccessor);
 
-                    // A property that cannot be read yields Unknown without logging; exceptions
-                    // thrown elsewhere in the block are logged and also end as Unknown.
-                    if (!propertyAccessor.TryGetProperty("http://schemas.microsoft.com/mapi/proptag/0x39000003", out val))
+                    // The extended display type holds room, equipment and security-list values and
+                    // the remote type in its second byte; entries without it fall back to the plain
+                    // display type. A property that cannot be read yields Unknown without logging;
+                    // exceptions thrown elsewhere in the block are logged and also end as Unknown.
+                    if (!propertyAccessor.TryGetProperty("http://schemas.microsoft.com/mapi/proptag/0x39050003", out val)
+                        && !propertyAccessor.TryGetProperty("http://schemas.microsoft.com/mapi/proptag/0x39000003", out val))
                     {
                         return AddressEntryObjectType.Unknown;
                     }

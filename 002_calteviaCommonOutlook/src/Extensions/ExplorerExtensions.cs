@@ -42,6 +42,8 @@ namespace caltevia.Common.Outlook.Extensions
             // The out pointer is the interface looked up by that ID, and it is the reference
             // released at the end of the method.
             Marshal.QueryInterface(explorerUnknown, ref oleWindowGuid, out ppUnk);
+            // The queried pointer holds its own reference, so the IUnknown is released here.
+            COMHelper.ReleaseComObject(explorerUnknown);
 
             var oleWindow =
                 (IOleWindow)Marshal.GetTypedObjectForIUnknown(ppUnk, typeof(IOleWindow));

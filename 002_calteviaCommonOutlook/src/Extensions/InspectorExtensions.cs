@@ -40,6 +40,8 @@ namespace caltevia.Common.Outlook.Extensions
             // ppUnk receives the interface for the ID above and is the pointer released at the
             // end.
             Marshal.QueryInterface(inspectorUnknown, ref oleWindowGuid, out ppUnk);
+            // The queried pointer holds its own reference, so the IUnknown is released here.
+            COMHelper.ReleaseComObject(inspectorUnknown);
 
             var oleWindow =
                 (IOleWindow)Marshal.GetTypedObjectForIUnknown(ppUnk, typeof(IOleWindow));

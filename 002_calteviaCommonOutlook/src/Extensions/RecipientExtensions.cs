@@ -1,8 +1,8 @@
 /*
  * Reads the address and MAPI properties of a message recipient. The address lookup delegates to
- * the recipient's address entry. The flag, type and submitted readers each fetch one integer
- * property through the recipient's property accessor, treat any failure as the value 0, and then
- * test bits of that value against enum masks. A COMHelper in each method holds the intermediate
+ * the recipient's address entry. The flag, type and submitted readers each fetch one property
+ * through the recipient's property accessor (an integer, or for submitted a boolean taken as the
+ * top bit), treat any failure as the value 0, and then test bits of that value against enum masks. A COMHelper in each method holds the intermediate
  * COM objects, so only plain values reach the caller.
  */
 namespace caltevia.Common.Outlook.Extensions
@@ -209,8 +209,9 @@ namespace caltevia.Common.Outlook.Extensions
 
                     // http://msdn.microsoft.com/en-us/library/
                     // dd339514%28v=EXCHG.80%29.aspx
-                    result = (int)propertyAccessor.GetProperty(
-                        "http://schemas.microsoft.com/mapi/proptag/0x0E0F000B");
+                    // The property is a boolean; true is taken as the top bit tested below.
+                    result = (bool)propertyAccessor.GetProperty(
+                        "http://schemas.microsoft.com/mapi/proptag/0x0E0F000B") ? Convert.ToInt32("80000000", 16) : 0;
                 }
                 catch (Exception)
                 {
@@ -218,9 +219,8 @@ namespace caltevia.Common.Outlook.Extensions
                 }
 
                 // Convert.ToInt32 on the hex string "80000000" gives int.MinValue, -2147483648,
-                // which widens to the long 0xFFFFFFFF80000000. The int read above widens the same
-                // way, so the test is true exactly when that int has its top bit set, that is,
-                // when it is negative.
+                // which widens to the long 0xFFFFFFFF80000000. The int set above for true widens
+                // the same way, so the test is true exactly when the property is true.
                 return ((result & (long)Convert.ToInt32("80000000", 16)) == (long)Convert.ToInt32("80000000", 16));
             }
         }

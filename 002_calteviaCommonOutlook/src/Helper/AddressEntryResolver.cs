@@ -35,6 +35,10 @@ namespace caltevia.Common.Outlook.Helper
         public static MailAddress ResolveToSmtpAddress(Outlook.AddressEntry addressEntry)
         {
             string address;
+            if (addressEntry == null)
+            {
+                return null;
+            }
 
             // Exchange entries go through ResolveExchangeUser; every other type, including X400,
             // X500 and Other, is taken at face value from Address.
@@ -68,6 +72,11 @@ namespace caltevia.Common.Outlook.Helper
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static MailAddress ResolveSenderToSmtpAddress(Outlook.MailItem mailItem)
         {
+            if (mailItem == null)
+            {
+                return null;
+            }
+
             // heuristic: try SenderEmailAddress first; no call to Resolve() required.
             string address = GetOriginalSenderSenderEmailAddressFromMailItem(mailItem);
             // Fast path: when the sender email property already contains '@', no session,

@@ -135,8 +135,9 @@ namespace caltevia.Common.Outlook.UI
         /// <param name="button"></param>
         public void AddMutuallyExclusiveCompanionButton(AdxToggleButtonState button)
         {
-            // Only this button's list is extended; the companion is not given a link back here.
+            // The companion is given the link back, so pressing either switches the other off.
             _mutuallyExclusiveCompanionButtons.Add(button);
+            button._mutuallyExclusiveCompanionButtons.Add(this);
         }
 
 
