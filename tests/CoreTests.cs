@@ -28,6 +28,8 @@ namespace Tests
             Assert.Equal(5, (int)five);
             Assert.True(none.IsNull);
             Assert.Throws<InvalidOperationException>(() => TriState<int>.Unknown.Value);
+            Assert.True(five.HasValue);
+            Assert.False(TriState<int>.Unknown.HasValue);
             Assert.True(TriState<int>.Unknown == TriState<long>.Unknown);
             Assert.False(TriState<int>.Unknown == (object)5);
             Assert.True(none == null);
@@ -156,7 +158,7 @@ namespace Tests
         public void FromTextNumberAndObjects()
         {
             Assert.Equal(OfficeVersion.Office2016, OfficeVersionHelper.GetOfficeVersionFromVersionString("16.0.4266.1001"));
-            Assert.Equal(OfficeVersion.Unknown, OfficeVersionHelper.GetOfficeVersionFromVersionString("15.0.1"));
+            Assert.Equal(OfficeVersion.Office2013, OfficeVersionHelper.GetOfficeVersionFromVersionString("15.0.1"));
             Assert.Equal(OfficeVersion.Older, OfficeVersionHelper.GetOfficeVersionFromMajorVersionNumber(8));
             Assert.Equal(OfficeVersion.Unknown, OfficeVersionHelper.GetOfficeVersionFromMajorVersionNumber(13));
             Assert.Equal(OfficeVersion.Newer, OfficeVersionHelper.GetOfficeVersionFromMajorVersionNumber(19));
@@ -196,10 +198,10 @@ namespace Tests
         {
             var thread = new Thread(() => { });
             var ex = Assert.Throws<OfficeLanguageHelper.RegistryKeyNotFoundException>(() => OfficeLanguageHelper.GetUICultureFromRegistry(OfficeApplication.Excel));
-            Assert.Equal(@"CLSID\Excel", ex.RegistryPath);
+            Assert.Equal(@"CLSID\{00024500-0000-0000-C000-000000000046}", ex.RegistryPath);
             Assert.False(thread.TrySetCurrentUICultureFromOfficeRegistry(OfficeApplication.Excel));
 
-            using (var progId = Registry.ClassesRoot.CreateSubKey(@"CLSID\Excel\PROGID"))
+            using (var progId = Registry.ClassesRoot.CreateSubKey(@"CLSID\{00024500-0000-0000-C000-000000000046}\PROGID"))
             {
                 progId.SetValue(string.Empty, "Excel.Application.16");
             }
@@ -219,7 +221,7 @@ namespace Tests
             }
             finally
             {
-                Registry.ClassesRoot.DeleteSubKeyTree(@"CLSID\Excel");
+                Registry.ClassesRoot.DeleteSubKeyTree(@"CLSID\{00024500-0000-0000-C000-000000000046}");
                 Registry.CurrentUser.DeleteSubKeyTree(@"Software\Microsoft\Office\16");
             }
         }
@@ -234,6 +236,8 @@ namespace Tests
             var from = string.Join(sep.ToString(), "", "a", "b", "f.txt");
             var to = string.Join(sep.ToString(), "", "a", "c", "x.txt");
             Assert.Equal(".." + sep + "c" + sep + "x.txt", RelativePathHelper.GetRelativePath(from, to));
+            Assert.Equal(".." + sep + "bc" + sep + "x.txt", RelativePathHelper.GetRelativePath(from, to.Replace(sep + "c" + sep, sep + "bc" + sep)));
+            Assert.Equal("c" + sep + "x.txt", RelativePathHelper.GetRelativePath(from, "c" + sep + "x.txt"));
             Assert.True(RelativePathHelper.IsRelativePath("docs"));
             Assert.False(RelativePathHelper.IsRelativePath(@"\\server\share"));
             Assert.False(RelativePathHelper.IsRelativePath(" "));
@@ -355,6 +359,7 @@ namespace Tests
             Assert.Equal("a-b-c", "aXbxc".Replace("x", "-", StringComparison.OrdinalIgnoreCase));
             Assert.Equal("aXbc", "aXbxc".Replace("x", null, StringComparison.Ordinal));
             Assert.Equal("abc", "abc".Replace("z", "-", StringComparison.Ordinal));
+            Assert.Throws<ArgumentException>(() => "abc".Replace("", "-", StringComparison.Ordinal));
         }
 
         [Fact]

@@ -36,6 +36,12 @@ namespace caltevia.Common.Core
     /// </returns>
     public static string Replace(this string source, string oldValue, string newValue, StringComparison comparison)
     {
+      // As with string.Replace, an empty old value is refused; it would be found at every index.
+      if (oldValue.Length == 0)
+      {
+        throw new ArgumentException("String cannot be of zero length.", nameof(oldValue));
+      }
+
       var sb = new StringBuilder();
 
       int oldStart = 0;

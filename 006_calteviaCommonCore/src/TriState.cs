@@ -107,7 +107,7 @@ namespace caltevia.Common.Core
         public bool HasValue
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return this.state == TriStateState.Value || this.state == TriStateState.UnknownValue; }
+            get { return this.state == TriStateState.Value; }
         }
 
         /// <summary>

@@ -1,7 +1,8 @@
 /*
  * Sets a thread's UI culture to the language Office shows, read from the registry. The lookup goes
- * from the application's CLSID key to its PROGID default value, takes the version number from that
- * value, and opens the current user's LanguageResources key for that version.
+ * from the CLSID key of the application's Application object to its PROGID default value, takes the
+ * version number from that value, and opens the current user's LanguageResources key for that
+ * version. The keys opened are closed when the method returns or throws.
  * TrySetCurrentUICultureFromOfficeRegistry wraps the setter and reports failure instead of
  * throwing. RegistryKeyNotFoundException is thrown with the registry path that could not be
  * opened.
@@ -18,6 +19,14 @@ namespace caltevia.Common.Core.Helper {
     using System.Threading;
     
     public static partial class OfficeLanguageHelper {
+
+        /// <summary>
+        /// Class IDs of the Application objects, indexed by OfficeApplication.
+        /// </summary>
+        private static readonly string[] ApplicationClassIds = {
+            "{000209FF-0000-0000-C000-000000000046}", "{00024500-0000-0000-C000-000000000046}",
+            "{91493441-5A91-11CF-8700-00AA0060263B}", "{0006F03A-0000-0000-C000-000000000046}"
+        };
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool TrySetCurrentUICultureFromOfficeRegistry(this Thread thread, OfficeApplication baseOfficeApplication) {
@@ -58,14 +67,14 @@ namespace caltevia.Common.Core.Helper {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static CultureInfo GetUICultureFromRegistry(OfficeApplication baseOfficeApplication) {
-            var regKeyAppGuidPath = string.Format(@"CLSID\{0}", baseOfficeApplication);
-            var regKeyAppGuid = Registry.ClassesRoot.OpenSubKey(regKeyAppGuidPath, false);
+            var regKeyAppGuidPath = string.Format(@"CLSID\{0}", ApplicationClassIds[(int)baseOfficeApplication]);
+            using var regKeyAppGuid = Registry.ClassesRoot.OpenSubKey(regKeyAppGuidPath, false);
 
             if (regKeyAppGuid == null) {
                 throw new RegistryKeyNotFoundException(regKeyAppGuidPath);
             }
 
-            var regKeyAppVersion = regKeyAppGuid.OpenSubKey(@"PROGID", false);
+            using var regKeyAppVersion = regKeyAppGuid.OpenSubKey(@"PROGID", false);
 
             if (regKeyAppVersion == null) {
                 throw new RegistryKeyNotFoundException(Path.Combine(regKeyAppGuidPath, "PROGID"));
@@ -78,7 +87,7 @@ namespace caltevia.Common.Core.Helper {
 
             var regKeyLangResSubPath = string.Format(@"Software\Microsoft\Office\{0}\Common\LanguageResources", regExInstalledOfficeVersion.Value);
 
-            var regKeyLangRes = Registry.CurrentUser.OpenSubKey(regKeyLangResSubPath, false);
+            using var regKeyLangRes = Registry.CurrentUser.OpenSubKey(regKeyLangResSubPath, false);
 
             if (regKeyLangRes == null) {
                 throw new RegistryKeyNotFoundException(regKeyLangResSubPath);

@@ -23,9 +23,9 @@ namespace caltevia.Common.Core.Helper {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static OfficeVersion GetOfficeVersionFromVersionString(string version) {
-            // Only text containing "16.0" is parsed: "16.0.4266.1001" gives major 16, while
-            // "15.0.1" gives Unknown without parsing.
-            if (version.Contains("16.0"))
+            // Dotted text is parsed: "16.0.4266.1001" gives major 16 and "15.0.1" gives 15, while
+            // text without a dot gives Unknown without parsing.
+            if (version.Contains("."))
                 return GetOfficeVersionFromMajorVersionNumber(Version.Parse(version).Major);
             else
                 return OfficeVersion.Unknown;

@@ -12,10 +12,17 @@ namespace caltevia.Common.Core.Helper {
             var directory = Path.GetDirectoryName(fromPath);
 
             // For C:\a\b\f.txt to C:\a\c\x.txt, one step up appends "..\"; the rest of the target
-            // after C:\a and its separator then gives "..\c\x.txt".
-            while (!toPath.StartsWith(directory) && !string.IsNullOrWhiteSpace(directory)) {
-                directory = Directory.GetParent(directory).FullName;
+            // after C:\a and its separator then gives "..\c\x.txt". The target must continue with a
+            // separator after the directory, so C:\a\bc is not taken to lie in C:\a\b.
+            while (!string.IsNullOrWhiteSpace(directory) && !toPath.StartsWith(directory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar)) {
+                directory = Directory.GetParent(directory)?.FullName;
                 relativePath.Append(".." + Path.DirectorySeparatorChar);
+            }
+
+            // A source without a directory, or a target on another drive, has no relative form;
+            // the target is returned as given.
+            if (string.IsNullOrWhiteSpace(directory)) {
+                return toPath;
             }
 
             int subStrIdx = directory.Length;
