@@ -153,7 +153,7 @@ namespace InstallSilent
                 ListVersions.Add("{15486FE8-D345-420E-8C25-11B208954723}");
 
                 sKey = "OpenSubKey (" + sRegPath + ")";
-                RegistryKey rkUninstall = Registry.LocalMachine.OpenSubKey(sRegPath);
+                using RegistryKey rkUninstall = Registry.LocalMachine.OpenSubKey(sRegPath);
                 if (rkUninstall != null)
                 {
                     // Vorhanden sein könnende Vorversionen ermitteln

@@ -94,8 +94,8 @@ namespace InstallSilent
         }
 
         /// <summary>
-        /// Writes an end marker, closes the file and clears the stream, so later writes are dropped
-        /// until On opens a new one.
+        /// Writes an end marker, closes the file and clears the stream and trace mode, so later
+        /// writes are dropped until On opens a new one.
         /// </summary>
         public static void Off()
         {
@@ -106,6 +106,7 @@ namespace InstallSilent
                     WriteStreamLine("----- Protokollende -----");
                     _mSwStream.Close();
                     _mSwStream = null;
+                    _mBIsOn = false;
                 }
             }
             catch (Exception e)

@@ -74,18 +74,21 @@ namespace InstallSMail
 				softwareGuids.Add("{15486FE8-D345-420E-8C25-11B208954723}");
 
 				sWhere = "OpenSubKey (" + createUninstallSoftwareKey  + ")";
-				RegistryKey rksoftwarekey = Registry.LocalMachine.OpenSubKey(createUninstallSoftwareKey);
+				using RegistryKey rksoftwarekey = Registry.LocalMachine.OpenSubKey(createUninstallSoftwareKey);
 				if (rksoftwarekey != null)
 				{
 					foreach (string sKey in softwareGuids)
 					{
 						sWhere = "OpenSubKey (" + sKey  + ")";
-						// Only the existence of the subkey counts, and its values are not read.
-						// Example: if the keys for D and F exist, the loop appends D then F and
-						// returns "DF".
-						if (rksoftwarekey.OpenSubKey(sKey) != null)
+						// Only the existence of the subkey counts, and its values are not read; the
+						// subkey is closed again. Example: if the keys for D and F exist, the loop
+						// appends D then F and returns "DF".
+						using (RegistryKey rkVersion = rksoftwarekey.OpenSubKey(sKey))
 						{
-							sRet += MapToGuidToLetter(sKey);
+							if (rkVersion != null)
+							{
+								sRet += MapToGuidToLetter(sKey);
+							}
 						}
 					}
 				}
@@ -223,12 +226,8 @@ namespace InstallSMail
 				else
 				{
 					Process pr = null;
-					// A process is started only when sArgs is non-empty; otherwise pr stays null
-					// and the method ends with Abort.
-					if (!string.IsNullOrEmpty(sArgs))
-					{
-						pr = Process.Start(sProgPathname,sArgs);
-					}
+					// An empty sArgs starts the program without arguments.
+					pr = Process.Start(sProgPathname,sArgs);
 					if (pr != null)
 					{
 						// Waits in 200 ms slices and pumps window messages between them, so the

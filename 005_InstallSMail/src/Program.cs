@@ -13,7 +13,7 @@ namespace InstallSMail
 {
 	static class Program
 	{
-		[DllImport("kernel32.dll")]
+		[DllImport("kernel32.dll", SetLastError = true)]
 		[return: MarshalAs(UnmanagedType.Bool)]
 		static extern bool SetDllDirectory(string path);
 		[DllImport("kernel32.dll")] 
@@ -31,7 +31,7 @@ namespace InstallSMail
 			if (SetDllDirectory("") == false)
 			{
 				iRet = 4;
-				sClosing = string.Format("Wichtige Sicherheitseinstellungen konnten nicht gesetzt werden. \nFehlerdetails: {0}", GetLastError());
+				sClosing = string.Format("Wichtige Sicherheitseinstellungen konnten nicht gesetzt werden. \nFehlerdetails: {0}", Marshal.GetLastWin32Error());
 			}
 			// With empty arguments, detailed tracing starts only when an .ini marker exists in the
 			// temp folder; the later call opens the plain log unless tracing is already on.
@@ -51,8 +51,8 @@ namespace InstallSMail
 				for (var i = 0; i < asArgs.Length; i++)
 				{
 					// An argument starting with - or / whose second character is ? sets code 1, so
-					// only the exit-code help text is shown.
-					if (asArgs[i].Substring(0, 1) == "-" || asArgs[i].Substring(0, 1) == "/")
+					// only the exit-code help text is shown; shorter arguments are passed over.
+					if (asArgs[i].Length > 1 && (asArgs[i].Substring(0, 1) == "-" || asArgs[i].Substring(0, 1) == "/"))
 			        {
 			            if (asArgs[i].Substring(1,1) == "?")
 			            {

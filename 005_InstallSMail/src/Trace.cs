@@ -101,13 +101,14 @@ namespace InstallSMail
 		{
 			try
 			{
-				// Writes a closing marker and releases the file; after this, writes are dropped
-				// until On opens a new stream.
+				// Writes a closing marker, releases the file and leaves trace mode; after this,
+				// writes are dropped until On opens a new stream.
 				if (_mSwStream != null)
 				{
 					WriteStreamLine("----- Protokollende -----");
 					_mSwStream.Close();
 					_mSwStream = null;
+					_mBIsOn = false;
 				}
 			}
 			catch (Exception exc)
