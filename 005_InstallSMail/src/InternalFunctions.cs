@@ -225,9 +225,8 @@ namespace InstallSMail
 				}
 				else
 				{
-					Process pr = null;
 					// An empty sArgs starts the program without arguments.
-					pr = Process.Start(sProgPathname,sArgs);
+					Process pr = Process.Start(sProgPathname,sArgs);
 					if (pr != null)
 					{
 						// Waits in 200 ms slices and pumps window messages between them, so the

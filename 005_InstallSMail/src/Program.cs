@@ -16,8 +16,6 @@ namespace InstallSMail
 		[DllImport("kernel32.dll", SetLastError = true)]
 		[return: MarshalAs(UnmanagedType.Bool)]
 		static extern bool SetDllDirectory(string path);
-		[DllImport("kernel32.dll")] 
-		private static extern uint GetLastError();
 
 		[STAThread]
 		static int Main(string[] asArgs)

@@ -2,8 +2,9 @@
  * Reads the address and MAPI properties of a message recipient. The address lookup delegates to
  * the recipient's address entry. The flag, type and submitted readers each fetch one property
  * through the recipient's property accessor (an integer, or for submitted a boolean taken as the
- * top bit), treat any failure as the value 0, and then test bits of that value against enum masks. A COMHelper in each method holds the intermediate
- * COM objects, so only plain values reach the caller.
+ * top bit), treat any failure as the value 0, and then test bits of that value against enum masks.
+ * A COMHelper in each method holds the intermediate COM objects, so only plain values reach the
+ * caller.
  */
 namespace caltevia.Common.Outlook.Extensions
 {
