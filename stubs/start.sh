@@ -17,17 +17,17 @@ export MONO_REGISTRY_PATH="$work/registry" HOME="$work/home" TMPDIR="$work/temp\
 mkdir -p "$HOME" "$TMPDIR"
 cp -r "$root/stubs/seed/registry" "$MONO_REGISTRY_PATH"
 export PATH="$root/stubs/msiexec:$PATH"
-native="$root/005_InstallSMail/bin/Debug/net48"
+native="$root/InstallSMail/bin/Debug/net48"
 preload="$native/libuname.so $native/libkernel32.so"
 if [ "$program" = InstallSilent ]; then
-  out="$root/003_InstallSilent/bin/Debug/net48"
+  out="$root/InstallSilent/bin/Debug/net48"
   logs=${1:-$work/logs}
   mkdir -p "$logs"
   cp "$root/stubs/msiexec/AddIn.msi" "$out/"
   set +e; LD_PRELOAD="$preload" mono "$out/InstallSilent.exe" "$logs"; code=$?; set -e
   echo "InstallSilent exit code: $code; logs in $logs:"; ls "$logs"
 else
-  out="$root/005_InstallSMail/bin/Debug/net48"
+  out="$root/InstallSMail/bin/Debug/net48"
   cp "$root/stubs/msiexec/AddIn.msi" "$out/"
   run=(env LD_PRELOAD="$preload" mono "$out/InstallSMail.exe" "$@")
   set +e; if [ -z "${DISPLAY:-}" ]; then xvfb-run -a "${run[@]}"; else "${run[@]}"; fi; code=$?; set -e
