@@ -377,26 +377,26 @@ namespace caltevia.Common.Core
         }
 
         /// <summary>
-        /// Determines whether the specified a is equal.
+        /// Determines whether the specified object is equal to this instance.
         /// </summary>
-        /// <param name="a">a.</param>
-        /// <param name="b">if set to <c>true</c> please convert a if both are value types.</param>
+        /// <param name="obj">The object, or another wrapper.</param>
+        /// <param name="convertValueTypes">if set to <c>true</c> please convert obj if both are value types.</param>
         /// <returns>
-        ///   <c>true</c> if the specified a is equal; otherwise, <c>false</c>.
+        ///   <c>true</c> if the specified object is equal; otherwise, <c>false</c>.
         /// </returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool Equals(object a, bool b)
+        private bool Equals(object obj, bool convertValueTypes)
         {
             // A wrapper argument is handled by state. If this instance holds a value, the other
             // wrapper is unwrapped to its boxed value and compared below. Otherwise equality means
             // both have the same state, so Null equals Null and Unknown equals Unknown.
-            var other = a as ITriStateValue;
+            var other = obj as ITriStateValue;
             if (other != null)
             {
                 if (this.state == TriStateState.Value)
                 {
                     // box and compare
-                    a = ((ITriStateValue)a).BoxedValue;
+                    obj = other.BoxedValue;
                 }
                 else
                 {
@@ -413,43 +413,43 @@ namespace caltevia.Common.Core
 
                 if (this.state == TriStateState.Null)
                 {
-                    return a == null;
+                    return obj == null;
                 }
             }
 
             // Reached only in the Value state. A null here, whether passed directly or unwrapped
             // from a wrapper with no value, cannot match a held value.
-            if (a == null)
+            if (obj == null)
             {
                 return false;
             }
 
-            // The flag b selects the converting path, which is taken only when both T and the
-            // runtime type of a are value types. Reference types always use T's own Equals
-            // override.
-            if (b && typeof(T).IsValueType && a.GetType().IsValueType)
+            // The flag convertValueTypes selects the converting path, which is taken only when both
+            // T and the runtime type of obj are value types. Reference types always use T's own
+            // Equals override.
+            if (convertValueTypes && typeof(T).IsValueType && obj.GetType().IsValueType)
             {
-                return BoxedValueEqualityComparer.Equals(this.Value, a);
+                return BoxedValueEqualityComparer.Equals(this.Value, obj);
             }
 
-            return this.Value.Equals(a);
+            return this.Value.Equals(obj);
         }
 
         /// <summary>
-        /// Determines whether the specified a is equal.
+        /// Orders this instance against the specified object.
         /// </summary>
-        /// <param name="a">a.</param>
-        /// <param name="b">b.</param>
+        /// <param name="obj">The object, or another wrapper.</param>
+        /// <param name="comparison">Negative, zero or positive when an ordering exists.</param>
         /// <returns>
-        ///   <c>true</c> if the specified a is equal; otherwise, <c>false</c>.
+        ///   <c>true</c> if the two can be ordered; otherwise, <c>false</c>.
         /// </returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool ValueCompare(object a, out int b)
+        private bool ValueCompare(object obj, out int comparison)
         {
-            // b is set to 0 first so it is defined on every false return. A false result means the
-            // operands have no ordering, not that they are equal.
-            b = 0;
-            if (a is ITriStateValue)
+            // comparison is set to 0 first so it is defined on every false return. A false result
+            // means the operands have no ordering, not that they are equal.
+            comparison = 0;
+            if (obj is ITriStateValue)
             {
                 // box and compare
                 if (this.state != TriStateState.Value)
@@ -457,7 +457,7 @@ namespace caltevia.Common.Core
                     return false;
                 }
 
-                a = ((ITriStateValue)a).BoxedValue;
+                obj = ((ITriStateValue)obj).BoxedValue;
             }
             else
             {
@@ -473,7 +473,7 @@ namespace caltevia.Common.Core
                 }
             }
 
-            if (a == null)
+            if (obj == null)
             {
                 return false;
             }
@@ -481,20 +481,20 @@ namespace caltevia.Common.Core
             // Pairs of value types go to BoxedValueEqualityComparer.Compare even when their types
             // differ, such as int and double, and its return value decides whether an ordering
             // exists.
-            if (typeof(T).IsValueType && a.GetType().IsValueType)
+            if (typeof(T).IsValueType && obj.GetType().IsValueType)
             {
-                return BoxedValueEqualityComparer.Compare(this.Value, a, out b);
+                return BoxedValueEqualityComparer.Compare(this.Value, obj, out comparison);
             }
 
             // Reference values must have exactly the same runtime type, so a derived instance is
             // never ordered against its base. Comparer.Default then requires that type to
             // implement IComparable and throws ArgumentException if it does not.
-            if (this.Value.GetType() != a.GetType())
+            if (this.Value.GetType() != obj.GetType())
             {
                 return false;
             }
 
-            b = Comparer.Default.Compare(this.Value, a);
+            comparison = Comparer.Default.Compare(this.Value, obj);
             return true;
         }
 
