@@ -47,7 +47,7 @@ namespace caltevia.Common.Outlook
     public override bool Equals( object obj )
     {
       // Any object that is not an EntryIDItemProxyBase, null included, compares unequal.
-      return obj is EntryIDItemProxyBase && Equals( (EntryIDItemProxyBase)( obj as EntryIDItemProxyBase ) );
+      return obj is EntryIDItemProxyBase && Equals( obj as EntryIDItemProxyBase );
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

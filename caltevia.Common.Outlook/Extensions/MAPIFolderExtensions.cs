@@ -60,11 +60,9 @@ namespace caltevia.Common.Outlook.Extensions
 
                 // The lookup needs both IDs: the entry ID names the folder and the store ID names
                 // the store that holds it.
-                var result = ((Outlook._NameSpace)session).GetFolderFromID(
+                return session.GetFolderFromID(
                     folder.EntryID,
                     folder.StoreID);
-
-                return result;
             }
         }
 
@@ -91,7 +89,7 @@ namespace caltevia.Common.Outlook.Extensions
                 // A bit hacky, but there actually IS no other way, other than
                 // trying to fumble with the hex encoded entryid, which is prove
                 // 2 be error prone for non-default stores
-                return (Outlook.MAPIFolder)((Outlook._PropertyAccessor)propertyAccessor).Parent;
+                return (Outlook.MAPIFolder)propertyAccessor.Parent;
             }
         }
     }

@@ -47,11 +47,9 @@ namespace caltevia.Common.Outlook.Extensions
                 // Convert.ChangeType turns the raw value into T. For example, an int 5 read with T
                 // of long gives 5L, and a string "12" read with T of int gives 12. A value that
                 // cannot be converted throws and ends in the null below.
-                var result = Convert.ChangeType(
+                return (T)Convert.ChangeType(
                     propertyAccessor.GetProperty(schemaName),
                     typeof(T));
-
-                return (T)result;
             }
             catch
             {
@@ -96,11 +94,9 @@ namespace caltevia.Common.Outlook.Extensions
             {
                 // Same conversion as in the nullable overload; a null raw value also throws here,
                 // because a value type cannot be made from null.
-                var result0 = Convert.ChangeType(
+                result = (T)Convert.ChangeType(
                     propertyAccessor.GetProperty(schemaName),
                     typeof(T));
-
-                result = (T)result0;
                 return true;
             }
             catch

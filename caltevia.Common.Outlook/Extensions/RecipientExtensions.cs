@@ -82,36 +82,36 @@ namespace caltevia.Common.Outlook.Extensions
                     // No-op
                 }
 
-                var recipientType = RecipientFlags.None;
+                var recipientFlags = RecipientFlags.None;
                 // Each flag is copied only if all of its mask bits are set in the raw value. Bits
                 // that match none of the five flags are dropped, so the result holds at most these
                 // five.
                 if ((result & (long)RecipientFlags.Sendable) == (long)RecipientFlags.Sendable)
                 {
-                    recipientType |= RecipientFlags.Sendable;
+                    recipientFlags |= RecipientFlags.Sendable;
                 }
 
                 if ((result & (long)RecipientFlags.Organizer) == (long)RecipientFlags.Organizer)
                 {
-                    recipientType |= RecipientFlags.Organizer;
+                    recipientFlags |= RecipientFlags.Organizer;
                 }
 
                 if ((result & (long)RecipientFlags.ExceptionalResponse) == (long)RecipientFlags.ExceptionalResponse)
                 {
-                    recipientType |= RecipientFlags.ExceptionalResponse;
+                    recipientFlags |= RecipientFlags.ExceptionalResponse;
                 }
 
                 if ((result & (long)RecipientFlags.ExceptionalDeleted) == (long)RecipientFlags.ExceptionalDeleted)
                 {
-                    recipientType |= RecipientFlags.ExceptionalDeleted;
+                    recipientFlags |= RecipientFlags.ExceptionalDeleted;
                 }
 
                 if ((result & (long)RecipientFlags.OriginalAttendee) == (long)RecipientFlags.OriginalAttendee)
                 {
-                    recipientType |= RecipientFlags.OriginalAttendee;
+                    recipientFlags |= RecipientFlags.OriginalAttendee;
                 }
 
-                return recipientType;
+                return recipientFlags;
             }
         }
 

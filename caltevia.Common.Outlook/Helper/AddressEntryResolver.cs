@@ -140,19 +140,19 @@ namespace caltevia.Common.Outlook.Helper
         }
 
         /// <summary>
-        /// Retrieves the SMTP address for the given Exchange <paramref name="e"/>.
+        /// Retrieves the SMTP address for the given Exchange <paramref name="addressEntry"/>.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static string ResolveExchangeUser(Outlook.AddressEntry e) {
+        private static string ResolveExchangeUser(Outlook.AddressEntry addressEntry) {
             // Entries of type olOutlookContactAddressEntry are first mapped to the entry whose id
             // is stored in their own property; all other Exchange entries read the SMTP property
             // directly.
-            if (e.AddressEntryUserType == Outlook.OlAddressEntryUserType.olOutlookContactAddressEntry) {
+            if (addressEntry.AddressEntryUserType == Outlook.OlAddressEntryUserType.olOutlookContactAddressEntry) {
                 using (var managed = new COMHelper())
                 {
-                    var olNameSpace = e.Session;
+                    var olNameSpace = addressEntry.Session;
                     managed.Add(olNameSpace);
-                    string userEntryId = GetExchangeUserEntryIdFromOutlookPropertyAccessor(e);  //user EntryId 
+                    string userEntryId = GetExchangeUserEntryIdFromOutlookPropertyAccessor(addressEntry);  //user EntryId 
                     var recipient = olNameSpace.GetRecipientFromID(userEntryId);  //get Recipient
                     managed.Add(recipient);
                     // An unresolvable recipient returns null, which ResolveToSmtpAddress then
@@ -173,28 +173,28 @@ namespace caltevia.Common.Outlook.Helper
                 }
             } else {
                 //regular Exchange user
-                return RetrieveSmtpAddressForExchangeUser(e);
+                return RetrieveSmtpAddressForExchangeUser(addressEntry);
             }
         }
 
         /// <summary>
         /// Retrieves the SMTP address for the given Exchange AddressEntry.
         /// </summary>
-        /// <param name="e">the exchange AddressEntry to resolve an SMTP address for</param>
+        /// <param name="addressEntry">the exchange AddressEntry to resolve an SMTP address for</param>
         /// <returns>the resolved SMTP address or null</returns>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static string RetrieveSmtpAddressForExchangeUser(Outlook.AddressEntry e) {
+        private static string RetrieveSmtpAddressForExchangeUser(Outlook.AddressEntry addressEntry) {
             // Any failure, including a missing property, is logged as a warning and reported as
             // null, so callers receive a string or null.
             try {
                 using (var managed = new COMHelper())
                 {
                     //Exchange Only: resolve SMTP address of Exchange user
-                    var entryUser = e.PropertyAccessor;
-                    managed.Add(entryUser);
+                    var propertyAccessor = addressEntry.PropertyAccessor;
+                    managed.Add(propertyAccessor);
                     // A value that is not a string makes the cast throw InvalidCastException,
                     // which the catch below handles like any other failure.
-                    return (string) entryUser.GetProperty(Constants.ForSMTPAddressMAPIPropertyAddress);
+                    return (string) propertyAccessor.GetProperty(Constants.ForSMTPAddressMAPIPropertyAddress);
                 }
             } catch (Exception ex) {
                 Log.Warn("Failed to retrive SMTP address for Exchange user [using PR_SMTP_ADDRESS MAPI property]", ex);
@@ -205,16 +205,16 @@ namespace caltevia.Common.Outlook.Helper
         /// <summary>
         /// Retrieves the MAPI sender address from the given Outlook.MailItem object.
         /// </summary>
-        /// <param name="e">the item object to access the PR_SENDER_EMAIL_ADDRESS property of</param>
+        /// <param name="mailItem">the item object to access the PR_SENDER_EMAIL_ADDRESS property of</param>
         /// <returns>the address from the PR_SENDER_EMAIL_ADDRESS property or null</returns>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static string GetOriginalSenderSenderEmailAddressFromMailItem(Outlook.MailItem e) {
+        private static string GetOriginalSenderSenderEmailAddressFromMailItem(Outlook.MailItem mailItem) {
             // Unlike the entry-id readers, this one swallows every exception, so the fast path in
             // ResolveSenderToSmtpAddress returns null instead of failing.
             try {
                 using (var managed = new COMHelper())
                 {
-                    var mailPropertyAccessor = e.PropertyAccessor;
+                    var mailPropertyAccessor = mailItem.PropertyAccessor;
                     managed.Add(mailPropertyAccessor);
                     return (string) mailPropertyAccessor.GetProperty(Constants.SenderEmailAddressMAPIProperty);
                 }
@@ -225,35 +225,35 @@ namespace caltevia.Common.Outlook.Helper
         }
 
         /// <summary>
-        /// Retrieves the Exchange user EntryId from the PropertyAccessor of the given Outlook AddressEntry <paramref name="e"/>.
+        /// Retrieves the Exchange user EntryId from the PropertyAccessor of the given Outlook AddressEntry <paramref name="addressEntry"/>.
         /// </summary>
-        /// <param name="e">the AddressEntry to read the PR_ADDRESS_ENTRYID property from</param>
+        /// <param name="addressEntry">the AddressEntry to read the PR_ADDRESS_ENTRYID property from</param>
         /// <returns>the userEntryId value of the PR_ADDRESS_ENTRY property</returns>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static string GetExchangeUserEntryIdFromOutlookPropertyAccessor(Outlook.AddressEntry e) {
+        private static string GetExchangeUserEntryIdFromOutlookPropertyAccessor(Outlook.AddressEntry addressEntry) {
             // No exception handling here: a missing property or a value that is not byte[] throws
             // through ResolveExchangeUser to its caller.
             using (var managed = new COMHelper())
             {
-                var entryUser = e.PropertyAccessor;
-                managed.Add(entryUser);
-                byte[] userEntryId = (byte[]) entryUser.GetProperty(@"http://schemas.microsoft.com/mapi/proptag/0x300B0102");
+                var propertyAccessor = addressEntry.PropertyAccessor;
+                managed.Add(propertyAccessor);
+                byte[] userEntryId = (byte[]) propertyAccessor.GetProperty(Constants.AdressEntryIdProperty);
                 // BinaryToString turns the byte array into the hex string form that
                 // NameSpace.GetRecipientFromID takes.
-                return entryUser.BinaryToString(userEntryId);
+                return propertyAccessor.BinaryToString(userEntryId);
             }
         }
 
         /// <summary>
-        /// Returns the PR_SENDER_ENTRYID MAPI property for the given <paramref name="e"/>.
+        /// Returns the PR_SENDER_ENTRYID MAPI property for the given <paramref name="mailItem"/>.
         /// </summary>
-        /// <param name="e">the MailItem to use</param>
+        /// <param name="mailItem">the MailItem to use</param>
         /// <returns>PR_SENDER_ENTRYID MAPI property value</returns>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static string GetOriginalSenderEntryIdFromMailItem(Outlook.MailItem e) {
+        private static string GetOriginalSenderEntryIdFromMailItem(Outlook.MailItem mailItem) {
             using (var managed = new COMHelper())
             {
-                var mailPropertyAccessor = e.PropertyAccessor;
+                var mailPropertyAccessor = mailItem.PropertyAccessor;
                 managed.Add(mailPropertyAccessor);
                 byte[] userEntryId = (byte[]) mailPropertyAccessor.GetProperty(Constants.SenderEntryIdMAPIProperty); //PR_SENDER_ENTRYID
                 return mailPropertyAccessor.BinaryToString(userEntryId);

@@ -186,9 +186,9 @@ namespace caltevia.Common.Outlook.UI
         /// like InspectorActivate.
         /// Does not return a state if the Inspector does not actually have an item.
         /// </summary>
-        /// <param name="e"></param>
+        /// <param name="inspector"></param>
         /// <returns>Returns true if an initial state could be set.</returns>
-        private Boolean TryGetStateFromInspector(Inspector e, out Boolean initialState)
+        private Boolean TryGetStateFromInspector(Inspector inspector, out Boolean initialState)
         {
             // Preset so the out value is usable even when the item is missing or reading it
             // throws.
@@ -198,7 +198,7 @@ namespace caltevia.Common.Outlook.UI
             {
                 using (COMHelper helper = new COMHelper())
                 {
-                    Object outlookItem = e.CurrentItem;
+                    Object outlookItem = inspector.CurrentItem;
 
                     // The item is handed to the helper before the null check, so any returned COM
                     // reference is released when the block ends.
@@ -351,15 +351,15 @@ namespace caltevia.Common.Outlook.UI
         /// <summary>
         /// Determines if the inspector is the application's active inspector.
         /// </summary>
-        private Boolean BelongsToActiveInspector(Inspector e)
+        private Boolean BelongsToActiveInspector(Inspector inspector)
         {
             using (COMHelper helper = new COMHelper())
             {
                 // A null inspector is never active; the helper is still disposed on return.
-                if (e == null)
+                if (inspector == null)
                     return false;
 
-                Application outlookApp = e.Application;
+                Application outlookApp = inspector.Application;
                 helper.Add(outlookApp);
                 Inspector currentInspector = outlookApp.ActiveInspector();
                 helper.Add(currentInspector);
@@ -367,7 +367,7 @@ namespace caltevia.Common.Outlook.UI
                 // Windows are compared by handle. When there is no active inspector, the result is
                 // false.
                 return currentInspector != null &&
-                       e.GetWindowHandle() == currentInspector.GetWindowHandle();
+                       inspector.GetWindowHandle() == currentInspector.GetWindowHandle();
             }
         }
         #endregion
@@ -391,10 +391,10 @@ namespace caltevia.Common.Outlook.UI
             // InitialState false and no entry, setting true counts as a change, so companions
             // update and Pressed fires. With InitialState true, the same call changes only the
             // stored value and the item.
-            Boolean _previousState = _initialState;
+            Boolean previousState = _initialState;
             if (_inspectorStatuses.ContainsKey(windowHandle))
             {
-                _previousState = _inspectorStatuses[windowHandle];
+                previousState = _inspectorStatuses[windowHandle];
 
                 _inspectorStatuses[windowHandle] = state;
             }
@@ -404,7 +404,7 @@ namespace caltevia.Common.Outlook.UI
             }
 
             // Update any mutual exclusive buttons
-            if (state && _previousState != state && !suppressDependantUpdates)
+            if (state && previousState != state && !suppressDependantUpdates)
             {
                 // Companions react only when this button goes from off to on. Passing true for
                 // suppression stops them from cascading to their own companions, so a pair linked
@@ -417,14 +417,14 @@ namespace caltevia.Common.Outlook.UI
             }
 
             // Fire off any events
-            if (state && _previousState != state)
+            if (state && previousState != state)
             {
                 // Events fire on any change of this window's state, even when dependent updates
                 // are suppressed. Companion buttons changed above therefore raise their own events
                 // before this one does.
                 RaisePressed();
             }
-            else if (state == false && _previousState != state)
+            else if (state == false && previousState != state)
             {
                 RaiseUnpressed();
             }
