@@ -128,18 +128,18 @@ namespace InstallSMail
 
 					// The WoW6432Node segment is inserted only for a 64-bit process; a 32-bit
 					// process reads the path without it.
-					string createSoftwareKey =
+					string sRegPath =
 						string.Format(@"Software{0}\Microsoft\Office\{1}.0\Outlook\InstallRoot",
 						              IsOs64Bit() ? @"\WoW6432Node" : "",
 						              i);
-					sWhere = "OpenSubKey (" + createSoftwareKey + ")";
+					sWhere = "OpenSubKey (" + sRegPath + ")";
 					using (var
-						rksoftwarekey = Registry.LocalMachine.OpenSubKey(createSoftwareKey, RegistryKeyPermissionCheck.ReadSubTree))
+						rkInstallRoot = Registry.LocalMachine.OpenSubKey(sRegPath, RegistryKeyPermissionCheck.ReadSubTree))
 					{
-						if (rksoftwarekey != null)
+						if (rkInstallRoot != null)
 						{
 							sWhere = "GetValue (Path)";
-							string sPath = rksoftwarekey.GetValue("Path") as string;
+							string sPath = rkInstallRoot.GetValue("Path") as string;
 							if (!string.IsNullOrEmpty(sPath))
 							{
 								if (sRet == "")

@@ -4,7 +4,7 @@
  * program while the Windows Forms UI stays responsive. Every method reports its start and end to
  * Trace, and turns caught errors into log lines, so callers get a plain string, bool or
  * DialogResult. FindInstalledPreVersions builds its result by passing each found key to
- * MapToGuidToLetter, so the two GUID lists must stay in step.
+ * MapGuidToLetter, so the two GUID lists must stay in step.
  */
 using System;
 using System.Collections.Specialized;
@@ -49,13 +49,13 @@ namespace InstallSMail
 			string sRet = "";
 			try
 			{
-				string createUninstallSoftwareKey = @"Software\WoW6432Node\Microsoft\Windows\CurrentVersion\Uninstall";
+				string sRegPath = @"Software\WoW6432Node\Microsoft\Windows\CurrentVersion\Uninstall";
 				// A 32-bit process reads the plain Uninstall key and also looks for the three
 				// GUIDs that map to A, B and C; a 64-bit process reads the WoW6432Node view and
 				// only the later GUIDs.
 				if (!IsOs64Bit())
 				{
-					createUninstallSoftwareKey = @"Software\Microsoft\Windows\CurrentVersion\Uninstall";
+					sRegPath = @"Software\Microsoft\Windows\CurrentVersion\Uninstall";
 					softwareGuids.Add("{D94B674D-B1EC-4C35-A106-9B06570A8702}");
 					softwareGuids.Add("{6611C686-26DE-47A1-B6C5-33BC201EBD5D}");
 					softwareGuids.Add("{B8AC0CAC-D54C-42B3-8FC6-B2AB58A8891A}");
@@ -73,9 +73,9 @@ namespace InstallSMail
 				softwareGuids.Add("{7BF695F3-9048-433C-B27F-6C62CB5E0273}");
 				softwareGuids.Add("{15486FE8-D345-420E-8C25-11B208954723}");
 
-				sWhere = "OpenSubKey (" + createUninstallSoftwareKey  + ")";
-				using RegistryKey rksoftwarekey = Registry.LocalMachine.OpenSubKey(createUninstallSoftwareKey);
-				if (rksoftwarekey != null)
+				sWhere = "OpenSubKey (" + sRegPath  + ")";
+				using RegistryKey rkUninstall = Registry.LocalMachine.OpenSubKey(sRegPath);
+				if (rkUninstall != null)
 				{
 					foreach (string sKey in softwareGuids)
 					{
@@ -83,11 +83,11 @@ namespace InstallSMail
 						// Only the existence of the subkey counts, and its values are not read; the
 						// subkey is closed again. Example: if the keys for D and F exist, the loop
 						// appends D then F and returns "DF".
-						using (RegistryKey rkVersion = rksoftwarekey.OpenSubKey(sKey))
+						using (RegistryKey rkVersion = rkUninstall.OpenSubKey(sKey))
 						{
 							if (rkVersion != null)
 							{
-								sRet += MapToGuidToLetter(sKey);
+								sRet += MapGuidToLetter(sKey);
 							}
 						}
 					}
@@ -144,7 +144,7 @@ namespace InstallSMail
 		}
 
 		//Ordnen der TORDEREL-eigenen Add-In's-GUID's in Großbuchstaben
-		public static string MapToGuidToLetter(string sGUID)
+		public static string MapGuidToLetter(string sGUID)
 		{
 			string sRet = "";
 			// The match is exact and case-sensitive, so any other spelling falls through and

@@ -208,15 +208,15 @@ namespace InstallSMail
 						"Installation des TORDEREL Outlook-Add-Ins",
 						MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
-				string sIdent = "";
+				string sIndent = "";
 				// Indents two spaces per level, e.g. level 3 adds six spaces; milliseconds are
 				// zero-padded, e.g. 7 becomes .007.
 				for (int i = 0; i < 2 * iHierarchy; i++)
 				{
-					sIdent += " ";
+					sIndent += " ";
 				}
 				WriteStreamLine(DateTime.Now.ToLongTimeString() +
-				                String.Format(".{0:D3}  ", DateTime.Now.Millisecond) + sIdent + sLine);
+				                String.Format(".{0:D3}  ", DateTime.Now.Millisecond) + sIndent + sLine);
 			}
 			catch (Exception exc)
 			{

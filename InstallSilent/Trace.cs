@@ -208,17 +208,17 @@ namespace InstallSilent
                     MessageBox.Show("#DVN56599" + "\n\n" + "Es ist ein unerwarteter Fehler aufgetreten." + "\n\n" + "Details:" + "\n" + sLine, "Installation des TORDEREL Outlook-Add-Ins", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
 
-                string sValues = "";
+                string sIndent = "";
 
                 // Indents two spaces per level; for example, level 2 gives four spaces after the
                 // timestamp.
                 for (int ii = 0; ii < (2 * iHierarchy); ii++)
-                    sValues += " ";
+                    sIndent += " ";
 
                 // Milliseconds are padded to three digits, so 7 ms is written as .007.
                 WriteStreamLine(DateTime.Now.ToLongTimeString()
                                 + string.Format(".{0:D3}  ", System.DateTime.Now.Millisecond)
-                                + sValues + sLine);
+                                + sIndent + sLine);
             }
             catch (Exception e)
             {

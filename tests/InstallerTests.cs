@@ -94,7 +94,7 @@ namespace Tests
             {
                 var guid = RegistryFunctions.MapLetterToGuid(letter);
                 Assert.Equal(letter.ToString(), RegistryFunctions.MapGuidToLetter(guid));
-                Assert.Equal(letter.ToString(), InternalFunctions.MapToGuidToLetter(guid));
+                Assert.Equal(letter.ToString(), InternalFunctions.MapGuidToLetter(guid));
             }
 
             Assert.Equal("", RegistryFunctions.MapLetterToGuid('P'));
